@@ -259,8 +259,7 @@ namespace VeldeRel.Common
         }
         public static string CM_ToGYYMMByMonth(DateTime datetime, int iMm)
         {
-            DateTime dt = System.DateTime.Now;
-            dt = dt.AddMonths(iMm);
+            DateTime dt = datetime.AddMonths(iMm);
             string sYM = CM_ToGYYMM(dt.ToString("yyyyMM"));
             return string.Format("{0}", sYM);
         }

@@ -216,6 +216,9 @@ namespace VeldeRel.Common {
         /// <param name="condition">条件</param>
         /// <param name="sMessage">メッセージ</param>
         public void Assert(bool condition, string sMessage) {
+            if(condition == false) {
+                LG_WriteLine(LogLevel.Error, sMessage);
+            }
         }
 
         /// <summary>

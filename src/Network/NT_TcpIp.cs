@@ -587,6 +587,8 @@ namespace VeldeRel.Network
                 , {"start.owl-checker.com","cl.prodhost.example" }
                 , { "checkeyedx.com", "cl.mainhost.example"}
                 , { "start.checkeyedx.com", "cl.mainhost.example"}
+                , { "localhost:8080/owl/", "localhost"}
+                , { "localhost:8080/owl", "localhost"}
             };
 
             return N_Url;
