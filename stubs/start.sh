@@ -18,7 +18,7 @@ SQL
 PGPASSWORD=orca psql -q -v ON_ERROR_STOP=1 -h 127.0.0.1 -U orca -d orca -f "$here/orca.sql"
 
 for server in servlet.py tcpserver.py; do
-    pkill -f "$here/$server" || true
+    pkill -f "/stubs/$server" || true
 done
 sleep 0.5
 nohup python3 "$here/servlet.py" > /tmp/VeldeRel-servlet.log 2>&1 &
