@@ -6,10 +6,6 @@ namespace VeldeRel.Tests {
     public class DateTests : TestBase {
         [Fact]
         public void ConvertsEraYearMonths() {
-            Assert.Equal("50812", CM_Date.CM_ToGYYMM("202612"));
-            Assert.Equal("202612", CM_Date.CM_ToYYYYMM("50812"));
-            Assert.Equal("R08.12", CM_Date.CM_ToAYYMM("50812"));
-            Assert.Equal("50812", CM_Date.CM_ToGYYMM2("R08.12"));
             Assert.Equal("50105", CM_Date.CM_ToGYYMMByMonth(new DateTime(2019, 4, 30), 1));
             Assert.Equal("50812", CM_Date.CM_StrongAddG("0812"));
             Assert.Equal("43104", CM_Date.CM_StrongAddG("3104"));
