@@ -48,6 +48,10 @@ namespace VeldeRel {
                 Message.CM_Show(CM_DspMsgId.WMSG002);
                 return;
             }
+            if(args.Length < 3) {
+                Message.CM_Show(CM_DspMsgId.IMSG006);
+                return;
+            }
 
             // ログイン
             CM_LoginManager oLogin = new CM_LoginManager();

@@ -45,6 +45,9 @@ namespace VeldeRel.Tests {
             Settings.Default.UserId = "velde01";
             CM_Ini.Save();
             Assert.Contains("(W) パスワードが未入力です。", RunMain("< 警告 >", "", "202611", "1"));
+            string sLog = RunMain("< 情報 >", "secret01");
+            Assert.Contains("(I) 条件を確認してください。", sLog);
+            Assert.DoesNotContain("Login()", sLog);
         }
     }
 }
