@@ -127,7 +127,7 @@ namespace VeldeRel {
             LogMessage(CM_DspMsgId.IMSG012);
 
             // 圧縮・送信
-            if(CM_Zip.Compress(sPath + CM_Folder.Delimiter, inUkeFile, oTcp.sRegUid) == false) {
+            if(CM_Zip.Compress(sPath, inUkeFile, oTcp.sRegUid) == false) {
                 Message.CM_Show(CM_DspMsgId.EMSG009);
                 return;
             }

@@ -7,8 +7,9 @@ result (4), body type (1), body length (4) and the body. Replies use the same la
   01 login, body "userid,md5(password)" checked against users.csv: 1000 with a new registration
      id as body, or 1011.
   03 version check, body the package name: when <folder>/packages/<version>/<name> exists for a
-     version other than the client's, 2000 with the name as body, then ten digits of length and
-     the bytes; else 1000 with an empty body.
+     version other than the client's, 2000 with eight digits (a number the client doesn't use,
+     00000000) and the name as body, then ten digits of length and the bytes; else 1000 with an
+     empty body.
   12 file name, body the destination path, followed by ten digits of length and the bytes: stored
      under <folder>/received/, then checked to open as a zip with the session's registration id:
      1000, 1015 (not signed on), 1016 (a path outside the folder) or 1010 (not such a zip).
@@ -81,7 +82,7 @@ class Handler(socketserver.BaseRequestHandler):
         for version in sorted(os.listdir(packages)) if os.path.isdir(packages) else []:
             path = os.path.join(packages, version, name)
             if version != client_version and name and os.path.isfile(path):
-                self.reply(head, opcode, "2000", name)
+                self.reply(head, opcode, "2000", "00000000" + name)
                 time.sleep(0.5)  # the client reads the reply in one receive, then the length
                 with open(path, "rb") as f:
                     content = f.read()

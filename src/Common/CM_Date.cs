@@ -171,8 +171,7 @@ namespace VeldeRel.Common
             {
                 return false;
             }
-            int.TryParse(sYyyyMm.Substring(0, 4), out nYyyy);
-            if (nYyyy < 0)
+            if (!int.TryParse(sYyyyMm.Substring(0, 4), out nYyyy) || nYyyy < 0)
             {
                 Program.Log.LG_WriteLine(LogLevel.Error, string.Format("年文字列に変換ができませんでした({0})", sYyyyMm));
                 return false;
@@ -201,8 +200,7 @@ namespace VeldeRel.Common
             {
                 return false;
             }
-            int.TryParse(sGYM.Substring(1, 2), out nYyyy);
-            if (nYyyy < 0)
+            if (!int.TryParse(sGYM.Substring(1, 2), out nYyyy) || nYyyy < 0)
             {
                 Program.Log.LG_WriteLine(LogLevel.Error, string.Format("年文字列に変換ができませんでした({0})", sGYM));
                 return false;

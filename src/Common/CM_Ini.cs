@@ -167,13 +167,13 @@ namespace VeldeRel.Common {
                 } else if(typeof(T) == typeof(PointF)) {
                     PointF pos = new PointF();
                     string[] poi = sb.ToString().Split(',');
-                    int iPointX = 0;
-                    int iPointY = 0;
+                    float fPointX = 0;
+                    float fPointY = 0;
                     if((poi.Length >= 2) &&
-                        int.TryParse(poi[0], out iPointX)
-                        && int.TryParse(poi[1], out iPointY)) {
-                        pos.X = iPointX;
-                        pos.Y = iPointY;
+                        float.TryParse(poi[0], out fPointX)
+                        && float.TryParse(poi[1], out fPointY)) {
+                        pos.X = fPointX;
+                        pos.Y = fPointY;
                     }
                     return (T)(object)pos;
                     // 円/長方形港の場合の例外

@@ -25,7 +25,7 @@ namespace VeldeRel.Common {
 
                 StreamWriter oWriter = new StreamWriter(
                                             new FileStream(inLogPathTry
-                                                        , FileMode.OpenOrCreate
+                                                        , FileMode.Create
                                                         , FileAccess.Write
                                                         , FileShare.Read
                                                         )

@@ -45,7 +45,7 @@ namespace VeldeRel.Common {
                 oZip.AddFile(sInFile);
                 oZip.Save(sZipFile);
             }
-            if(File.Exists(sInPath + sZipFile)) {
+            if(File.Exists(CM_Folder.MakePath(sInPath, sZipFile))) {
                 oResult = true;
             }
 

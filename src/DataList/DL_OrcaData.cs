@@ -314,6 +314,7 @@ namespace VeldeRel.DataList
                 catch (Exception ex)
                 {
                     MessageBox.Show(ex.ToString());
+                    bRtn = false;
                 }
             }
             return bRtn;

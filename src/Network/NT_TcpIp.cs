@@ -96,14 +96,20 @@ namespace VeldeRel.Network
             }
 
             // The close opcode has to go out while the socket is still open, so it is sent before
-            // Close.
-            SendPacket(TcpInfo.OC_CLOSE);
-            if (inSocket != null)
+            // Close; the socket is closed even when sending it throws.
+            try
             {
-                 inSocket.Close();
+                SendPacket(TcpInfo.OC_CLOSE);
             }
-            inSocket = null;
-            inRegUid = string.Empty;
+            finally
+            {
+                if (inSocket != null)
+                {
+                     inSocket.Close();
+                }
+                inSocket = null;
+                inRegUid = string.Empty;
+            }
             return true;
         }
 
@@ -273,36 +279,38 @@ namespace VeldeRel.Network
             {
                 return false;
             }
-            FileStream fs = new FileStream(sFrFile, FileMode.Open, FileAccess.Read);
-            var flen = (int)fs.Length;
-            byte[] btSData = BitConverter.GetBytes(flen);
-            var byData = new byte[1024];
-            // The length always takes ten characters, the same width RecvVersionFile reads as the
-            // length field in the other direction.
-            string strFileLen = string.Format("{0:D10}", flen);
-            byData = System.Text.Encoding.UTF8.GetBytes(strFileLen);
-            if (inSocket != null)
+            using (FileStream fs = new FileStream(sFrFile, FileMode.Open, FileAccess.Read))
             {
-                inSocket.Send(byData);
-            }
-            var block = (flen / 1024) + 1;
-            BinaryReader br = new BinaryReader(fs);
-            for (int i = 0; i < block; i++)
-            {
-                btSData = br.ReadBytes(1024);
+                var flen = (int)fs.Length;
+                byte[] btSData = BitConverter.GetBytes(flen);
+                var byData = new byte[1024];
+                // The length always takes ten characters, the same width RecvVersionFile reads as the
+                // length field in the other direction.
+                string strFileLen = string.Format("{0:D10}", flen);
+                byData = System.Text.Encoding.UTF8.GetBytes(strFileLen);
                 if (inSocket != null)
                 {
-                    inSocket.Send(btSData);
+                    inSocket.Send(byData);
                 }
+                var block = (flen / 1024) + 1;
+                BinaryReader br = new BinaryReader(fs);
+                for (int i = 0; i < block; i++)
+                {
+                    btSData = br.ReadBytes(1024);
+                    if (inSocket != null)
+                    {
+                        inSocket.Send(btSData);
+                    }
+                }
+                // Closing the BinaryReader also closes the FileStream under it.
+                br.Close();
             }
-            // Closing the BinaryReader also closes the FileStream under it.
-            br.Close();
             return true;
         }
         /// <summary>
-        /// Makes one Receive of up to 1025 bytes and keeps the first nRdataLen characters of the
-        /// decoded buffer; the opcode is only logged. It returns an empty string when the socket is
-        /// null or when Receive returns 0 because the peer closed the connection.
+        /// Makes one Receive of up to 1025 bytes and decodes the nRdataLen bytes received; the
+        /// opcode is only logged. It returns an empty string when the socket is null or when
+        /// Receive returns 0 because the peer closed the connection.
         /// </summary>
         public String RecvPacket(String strOpcode)
         {
@@ -315,7 +323,7 @@ namespace VeldeRel.Network
             {
                 Int32 nRdataLen = inSocket.Receive(btRData);
                 Program.Log.LG_Log("nRdataLen=" + nRdataLen.ToString());
-                strRData = System.Text.Encoding.UTF8.GetString(btRData).Substring(0, nRdataLen);
+                strRData = System.Text.Encoding.UTF8.GetString(btRData, 0, nRdataLen);
             }
             return strRData;
         }
@@ -336,16 +344,17 @@ namespace VeldeRel.Network
             if (inSocket != null)
             {
                 Int32 nRdataLen = inSocket.Receive(btRData);
-                strRData = System.Text.Encoding.UTF8.GetString(btRData).Substring(0, nRdataLen);
+                strRData = System.Text.Encoding.UTF8.GetString(btRData, 0, nRdataLen);
             }
             return strRData;
         }
 
         /// <summary>
         /// Reads a reply, checks its result code, and then downloads the file named in the body
-        /// into the install folder. It returns true without a download when the body is empty. A
-        /// download requires RT_READY, then a ten-byte decimal length, then raw bytes up to that
-        /// length.
+        /// after its eight-character number into the install folder. It returns true without a
+        /// download when the body is empty. A download requires RT_READY, then a ten-byte decimal
+        /// length, then raw bytes up to that length; it returns false when the connection closes
+        /// before all of them came.
         /// </summary>
         public Boolean RecvVersionFile()
         {
@@ -378,8 +387,8 @@ namespace VeldeRel.Network
             }
 
             if (!psData.sResult.Equals(TcpInfoRlt.RT_READY)){return false;}
-            SetRecvInfo(psData.sBodydata);
-            string strBodyData = psData.sBodydata;
+            RecvInfo inf = SetRecvInfo(psData.sBodydata);
+            string strBodyData = inf.sFilename;
 
             byte[] btRLen = new byte[10];
             Int32 rLen = inSocket.Receive(btRLen);
@@ -403,16 +412,21 @@ namespace VeldeRel.Network
                 return false;
             }
             // FileMode.Create replaces an existing file of the same name.
-            BinaryWriter wb = new BinaryWriter(new FileStream(strTgtFull, FileMode.Create, FileAccess.Write));
-            // Writes each 256-byte chunk as it arrives, until the byte count reaches the announced
-            // length.
-            while (nMaxlen > nRlen)
+            using (BinaryWriter wb = new BinaryWriter(new FileStream(strTgtFull, FileMode.Create, FileAccess.Write)))
             {
-                rLen = inSocket.Receive(btRData);
-                wb.Write(btRData, 0, rLen);
-                nRlen += rLen;
+                // Writes each 256-byte chunk as it arrives, until the byte count reaches the announced
+                // length.
+                while (nMaxlen > nRlen)
+                {
+                    rLen = inSocket.Receive(btRData);
+                    if (rLen == 0)
+                    {
+                        return false;
+                    }
+                    wb.Write(btRData, 0, rLen);
+                    nRlen += rLen;
+                }
             }
-            wb.Close();
 
             FileInfo fileInfo = new FileInfo(strTgtFilename);
             if (!fileInfo.Exists)

@@ -43,14 +43,14 @@ namespace VeldeRel.Tests {
             CM_Ini.WritePrivateProfile("Test", "Count", 42);
             CM_Ini.WritePrivateProfile("Test", "On", true);
             CM_Ini.WritePrivateProfile("Test", "Stamp", dtStamp);
-            CM_Ini.WritePrivateProfile("Test", "Pos", new PointF(3, 4));
+            CM_Ini.WritePrivateProfile("Test", "Pos", new PointF(3.5f, 4.25f));
             CM_Ini.WritePrivateProfile("Test", "Rect", new Rectangle(1, 2, 30, 40));
             CM_Ini.WritePrivateProfile("Test", "Null", null);
             Assert.Equal(42, CM_Ini.GetPrivateProfile("Test", "Count", 0));
             Assert.Single(File.ReadAllLines(IniFile), "Count=42");
             Assert.True(CM_Ini.GetPrivateProfile("Test", "On", false));
             Assert.Equal(dtStamp, CM_Ini.GetPrivateProfile("Test", "Stamp", DateTime.MinValue));
-            Assert.Equal(new PointF(3, 4), CM_Ini.GetPrivateProfile("Test", "Pos", new PointF()));
+            Assert.Equal(new PointF(3.5f, 4.25f), CM_Ini.GetPrivateProfile("Test", "Pos", new PointF()));
             Assert.Equal(new Rectangle(1, 2, 30, 40), CM_Ini.GetPrivateProfile("Test", "Rect", new Rectangle()));
             Assert.Equal("", CM_Ini.GetPrivateProfile("Test", "Null", "default"));
             Assert.Equal("default", CM_Ini.GetPrivateProfile("Test", "Missing", "default"));

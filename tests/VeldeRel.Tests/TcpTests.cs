@@ -1,5 +1,10 @@
 using System;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Threading;
+using System.Threading.Tasks;
 using Ionic.Zip;
 using VeldeRel.Common;
 using VeldeRel.Network;
@@ -78,6 +83,29 @@ namespace VeldeRel.Tests {
                 Directory.Delete(ServerFolder + "/packages", true);
                 oTcp.TcpDisconnect();
             }
+        }
+
+        [Fact]
+        public void StopsADownloadThatTheServerCutsShort() {
+            TcpListener oListener = new TcpListener(IPAddress.Loopback, 0);
+            oListener.Start();
+            Socket oSocket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+            oSocket.Connect(IPAddress.Loopback, ((IPEndPoint)oListener.LocalEndpoint).Port);
+            NT_TcpIp oTcp = new NT_TcpIp();
+            typeof(NT_TcpIp).GetField("inSocket", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(oTcp, oSocket);
+            using(Socket oServer = oListener.AcceptSocket()) {
+                string sBody = "12345678新版.zip";
+                string sReply = "1.0.0          VR00012.0.0                0302025000" + "20001" + System.Text.Encoding.UTF8.GetByteCount(sBody).ToString("D4") + sBody;
+                oServer.Send(System.Text.Encoding.UTF8.GetBytes(System.Text.Encoding.UTF8.GetByteCount(sReply).ToString("D4") + sReply));
+                Task<bool> oDownload = Task.Run(() => oTcp.RecvVersionFile());
+                Thread.Sleep(500);
+                oServer.Send(System.Text.Encoding.UTF8.GetBytes("0000005000" + new string('x', 100)));
+                oServer.Close();
+                Assert.True(oDownload.Wait(10000));
+                Assert.False(oDownload.Result);
+            }
+            Assert.Equal(100, new FileInfo(CM_Folder.MakePath(Settings.Default.InstallPath, "新版.zip")).Length);
+            oListener.Stop();
         }
 
         [Fact]

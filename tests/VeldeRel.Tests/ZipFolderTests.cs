@@ -21,7 +21,7 @@ namespace VeldeRel.Tests {
         public void CompressesWithThePasswordGiven() {
             string sDir = NewFolder("zip");
             File.WriteAllText(sDir + "/RECEIPTC.UKE", "IR,1");
-            Assert.True(CM_Zip.Compress(sDir + "/", "RECEIPTC.UKE", "reguid01"));
+            Assert.True(CM_Zip.Compress(sDir, "RECEIPTC.UKE", "reguid01"));
             using(ZipFile oZip = ZipFile.Read(sDir + "/RECEIPTC.UKE.zip")) {
                 ZipEntry oEntry = oZip["RECEIPTC.UKE"];
                 Assert.True(oEntry.UsesEncryption);
