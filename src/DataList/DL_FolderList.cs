@@ -22,7 +22,7 @@ namespace VeldeRel.DataList
         {
             Program.Log.LG_Log("MakeTempDirPath()");
 
-            return MakePath(Properties.Settings.Default.HomeFolderPath, "TEMP_" + Environment.MachineName.ToString());
+            return MakePath(Properties.Settings.Default.HomeFolderPath, "TEMP_" + Environment.MachineName);
         }
 
         /// <summary>
@@ -34,8 +34,7 @@ namespace VeldeRel.DataList
         public static string MakeGyymmFolderName(string sGYM, int nBranchNo)
         {
             Program.Log.LG_Log("MakeGyymmFolderName()" + sGYM + "," + nBranchNo.ToString());
-            string sMakeFolderName = "";
-            sMakeFolderName = sGYM + "_" + nBranchNo.ToString();
+            string sMakeFolderName = sGYM + "_" + nBranchNo.ToString();
             return sMakeFolderName;
         }
 
@@ -138,7 +137,7 @@ namespace VeldeRel.DataList
 
             try
             {
-                DirectoryInfo di = Directory.CreateDirectory(DL_FolderList.MakeTempDirPath());
+                Directory.CreateDirectory(DL_FolderList.MakeTempDirPath());
             }
             catch
             {
@@ -201,16 +200,16 @@ namespace VeldeRel.DataList
             Program.Log.LG_Log("GetDir()" + sPath);
 
             String[] dirs = Directory.GetDirectories(sPath);
-            DirectoryInfo ngcDirFileInfo = new DirectoryInfo(sPath);
-            FileInfo[] ngcDirFileInfos = ngcDirFileInfo.GetFiles();
-            if (ngcDirFileInfos.Length > 0 || dirs.Length > 0)
+            DirectoryInfo dirInfo = new DirectoryInfo(sPath);
+            FileInfo[] fileInfos = dirInfo.GetFiles();
+            if (fileInfos.Length > 0 || dirs.Length > 0)
             {
-                foreach (var ngeFile in ngcDirFileInfos)
+                foreach (var fileInfo in fileInfos)
                 {
                     // リストに未登録且つ検索文字含む
-                    if (!filePathList.Contains(ngeFile.FullName) && CheckMatchString(matchList, ngeFile.FullName.ToUpper()))
+                    if (!filePathList.Contains(fileInfo.FullName) && CheckMatchString(matchList, fileInfo.FullName.ToUpper()))
                     {
-                        filePathList.Add(ngeFile.FullName);
+                        filePathList.Add(fileInfo.FullName);
                     }
                 }
                 
