@@ -37,8 +37,7 @@ namespace VeldeRel.DataList
                 try
                 {
                     con.Open();
-                    var state = con.State;
-                    if (state == ConnectionState.Open)
+                    if (con.State == ConnectionState.Open)
                     {
                         bRtn = true;
                     }
@@ -76,9 +75,6 @@ namespace VeldeRel.DataList
                     {
                         cmd.Connection = conn;
 
-                        DateTime dtToday = DateTime.Now;
-                        string sToday = dtToday.ToString("yyyyMMdd");
-
                         cmd.CommandText = " SELECT A.kanricd, A.kanritbl, A.kbncd " +
                                 " FROM TBL_SYSKANRI A WHERE A.kanricd >='1001' " +
                                 "   AND A.kanricd <='1002' " +
@@ -105,7 +101,7 @@ namespace VeldeRel.DataList
                                     sCol[4] = reader["kanritbl"].ToString().Substring(3, 7); //市保番 
                                     sCol[5] = "";
                                     sCol[6] = reader["kanritbl"].ToString().Substring(35, 60).TrimEnd(); //保険者名
-                                    sCol[7] = (DateTime.ParseExact(sSryym, "yyyyMM", null)).AddMonths(1).ToString("yyyyMM"); ; //請求年月;
+                                    sCol[7] = DateTime.ParseExact(sSryym, "yyyyMM", null).AddMonths(1).ToString("yyyyMM"); //請求年月
                                     sCol[8] = "00";
                                 }
                                 if (reader["kanricd"].ToString().Equals("1002"))
@@ -160,14 +156,10 @@ namespace VeldeRel.DataList
                     {
                         cmd.Connection = conn;
 
-                        DateTime dt = DateTime.Now;
-                        string sToday = dt.ToString("yyyyMMdd");
-
-                        cmd.CommandText = string.Format(
+                        cmd.CommandText =
                             " SELECT A.kanricd, A.kanritbl, A.kbncd, A.styukymd, A.edyukymd " +
                             " FROM TBL_SYSKANRI A WHERE A.kanricd >='1001' " +
-                            " AND A.kanricd <='1002' "
-                            );
+                            " AND A.kanricd <='1002' ";
                         Program.Log.LG_Log("DL_GetAllIR()" + cmd.CommandText);
 
                         using (var reader = cmd.ExecuteReader())
@@ -215,9 +207,6 @@ namespace VeldeRel.DataList
                     using (var cmd = new NpgsqlCommand())
                     {
                         cmd.Connection = conn;
-
-                        DateTime dtToday = DateTime.Now;
-                        string sToday = dtToday.ToString("yyyyMMdd");
 
                         cmd.CommandText =
                             " SELECT C.ptnum" +
