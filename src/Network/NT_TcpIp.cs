@@ -239,8 +239,7 @@ namespace VeldeRel.Network
         {
             Program.Log.LG_Log("SendPacket(String strOpcode)" + strOpcode);
             String strSData = MakeTcpPacket(strOpcode);
-            byte[] btSData = new byte[1025];
-            btSData = System.Text.Encoding.UTF8.GetBytes(strSData);
+            byte[] btSData = System.Text.Encoding.UTF8.GetBytes(strSData);
 
             if (inSocket != null)
             {
@@ -256,8 +255,7 @@ namespace VeldeRel.Network
         {
             Program.Log.LG_Log("SendPacket(String strOpcode, String strMesg)" + strOpcode + strBodyData);
             String strSData = MakeTcpPacket(strOpcode, strBodyData);
-            byte[] btSData = new byte[1024];
-            btSData = System.Text.Encoding.UTF8.GetBytes(strSData);
+            byte[] btSData = System.Text.Encoding.UTF8.GetBytes(strSData);
 
             if (inSocket != null)
             {
@@ -282,12 +280,10 @@ namespace VeldeRel.Network
             using (FileStream fs = new FileStream(sFrFile, FileMode.Open, FileAccess.Read))
             {
                 var flen = (int)fs.Length;
-                byte[] btSData = BitConverter.GetBytes(flen);
-                var byData = new byte[1024];
                 // The length always takes ten characters, the same width RecvVersionFile reads as the
                 // length field in the other direction.
                 string strFileLen = string.Format("{0:D10}", flen);
-                byData = System.Text.Encoding.UTF8.GetBytes(strFileLen);
+                var byData = System.Text.Encoding.UTF8.GetBytes(strFileLen);
                 if (inSocket != null)
                 {
                     inSocket.Send(byData);
@@ -296,7 +292,7 @@ namespace VeldeRel.Network
                 BinaryReader br = new BinaryReader(fs);
                 for (int i = 0; i < block; i++)
                 {
-                    btSData = br.ReadBytes(1024);
+                    byte[] btSData = br.ReadBytes(1024);
                     if (inSocket != null)
                     {
                         inSocket.Send(btSData);
