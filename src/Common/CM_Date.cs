@@ -258,8 +258,7 @@ namespace VeldeRel.Common
         public static string CM_ToGYYMMByMonth(DateTime datetime, int iMm)
         {
             DateTime dt = datetime.AddMonths(iMm);
-            string sYM = CM_ToGYYMM(dt.ToString("yyyyMM"));
-            return string.Format("{0}", sYM);
+            return CM_ToGYYMM(dt.ToString("yyyyMM"));
         }
 
         /// <summary>

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Net;
 using System.Text;
-using VeldeRel.Common;
 using VeldeRel.Properties;
 
 namespace VeldeRel.Common {
@@ -81,8 +80,7 @@ namespace VeldeRel.Common {
         /// <returns>取得文字列</returns>
         public string LF_GetInfomation() {
             try {
-                bool bExist = File.Exists(inLogPathTry);
-                if(bExist.Equals(false)) {
+                if(File.Exists(inLogPathTry) == false) {
                     return string.Empty;
                 }
                 using(StreamReader oReader = new StreamReader(
